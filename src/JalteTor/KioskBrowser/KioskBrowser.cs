@@ -28,6 +28,9 @@ namespace JalteTor.KioskBrowser
                 // become its restore size.
                 WindowState = FormWindowState.Normal;
                 FormBorderStyle = FormBorderStyle.None;
+                // Manual keeps the start-position logic from moving the form off the chosen
+                // screen when it is first shown.
+                StartPosition = FormStartPosition.Manual;
                 // Monitor 0 always means the primary screen. Other values index Screen.AllScreens,
                 // whose order need not put the primary first, and an index past the last screen
                 // throws.
@@ -37,9 +40,6 @@ namespace JalteTor.KioskBrowser
                 }
                 else
                 {
-                    // Manual keeps the start-position logic from moving the form off the chosen
-                    // screen when it is first shown.
-                    StartPosition = FormStartPosition.Manual;
                     Bounds = Screen.AllScreens[monitor].Bounds;
                 }
             }
@@ -185,6 +185,7 @@ namespace JalteTor.KioskBrowser
             browser.GeolocationHandler = new GeolocationHandler();
             browser.FocusHandler = new FocusHandler();
             browser.MenuHandler = new MenuHandler();
+            browser.DownloadHandler = new DownloadHandler();
             browser.LoadError += browser_LoadError;
             browser.ConsoleMessage += OnBrowserConsoleMessage;
         }
