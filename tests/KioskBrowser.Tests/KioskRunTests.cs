@@ -94,12 +94,17 @@ namespace KioskBrowserTests
             return requests.TryTake(out request, timeout) ? request : null;
         }
 
+        private string Output()
+        {
+            lock (output)
+                return output.ToString();
+        }
+
         private void AssertLogged(string text)
         {
-            for (var i = 0; i < 300 && !output.ToString().Contains(text); i++)
+            for (var i = 0; i < 300 && !Output().Contains(text); i++)
                 Thread.Sleep(100);
-            lock (output)
-                Assert.Contains(text, output.ToString());
+            Assert.Contains(text, Output());
         }
 
         public void Dispose()
