@@ -71,8 +71,29 @@ namespace CefSharp
         bool OnBeforeContextMenu(IWebBrowser browser, IContextMenuParams parameters);
     }
 
+    public interface IFrame
+    {
+        bool IsMain { get; }
+    }
+
+    public enum CefErrorCode
+    {
+        Failed = -2,
+        Aborted = -3
+    }
+
     public class LoadErrorEventArgs : EventArgs
     {
+        public LoadErrorEventArgs(IFrame frame, CefErrorCode errorCode, string failedUrl)
+        {
+            Frame = frame;
+            ErrorCode = errorCode;
+            FailedUrl = failedUrl;
+        }
+
+        public IFrame Frame { get; private set; }
+        public CefErrorCode ErrorCode { get; private set; }
+        public string FailedUrl { get; private set; }
     }
 
     public class ConsoleMessageEventArgs : EventArgs

@@ -11,6 +11,12 @@ namespace CefSharp.WinForms
 {
     public class ChromiumWebBrowser : Control, IWebBrowser
     {
+        // The stand-in has no subframes: every load is the main frame's.
+        private class MainFrame : IFrame
+        {
+            public bool IsMain { get { return true; } }
+        }
+
         public ChromiumWebBrowser(string address)
         {
             SetStyle(ControlStyles.ResizeRedraw, true);
@@ -31,7 +37,7 @@ namespace CefSharp.WinForms
             Task.Run(() => Fetch(url)).ContinueWith(t =>
             {
                 if (t.IsFaulted)
-                    LoadError?.Invoke(this, new LoadErrorEventArgs());
+                    LoadError?.Invoke(this, new LoadErrorEventArgs(new MainFrame(), CefErrorCode.Failed, url));
                 else
                     Text = url + Environment.NewLine + t.Result;
                 Invalidate();

@@ -12,7 +12,8 @@ namespace KioskBrowserTests
 {
     /// <summary>
     /// Runs KioskBrowser.exe under mono as a user does, in a folder with its own config, against a
-    /// listener on 127.0.0.1 that records the request line of each request it is sent.
+    /// listener on 127.0.0.1 that records the request line of each request it is sent, and answers
+    /// every path but /broken, where it closes the connection.
     /// </summary>
     public class KioskRunTests : IDisposable
     {
@@ -43,8 +44,11 @@ namespace KioskBrowserTests
                     using (var stream = client.GetStream())
                     {
                         var reader = new StreamReader(stream);
-                        requests.Add(reader.ReadLine());
+                        var request = reader.ReadLine();
+                        requests.Add(request);
                         while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                        if (request.Contains("/broken"))
+                            continue;
                         var reply = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 2\r\n\r\nok");
                         stream.Write(reply, 0, reply.Length);
                     }
@@ -63,12 +67,15 @@ namespace KioskBrowserTests
                 Profile("second", Server + "/second") +
                 Profile("unreachable", "http://127.0.0.1:1/") +
                 Profile("proxied", "http://kiosk.test/page") +
+                Profile("brokenerror", "http://127.0.0.1:1/", Server + "/broken") +
+                Profile("pastthescreens", Server + "/pastthescreens", Server + "/error", 1) +
                 "</config>");
         }
 
-        private string Profile(string id, string url)
+        private string Profile(string id, string url, string errorUrl = null, int monitor = 0)
         {
-            return "<profile id=\"" + id + "\"><url>" + url + "</url><error_url>" + Server + "/error</error_url></profile>";
+            return "<profile id=\"" + id + "\"><url>" + url + "</url><error_url>" + (errorUrl ?? Server + "/error") +
+                "</error_url><monitor>" + monitor + "</monitor></profile>";
         }
 
         private void Start(string arguments, string httpProxy = null)
@@ -125,6 +132,14 @@ namespace KioskBrowserTests
         }
 
         [Fact]
+        public void AMonitorPastTheLastScreenStartsOnThePrimaryScreen()
+        {
+            WriteConfig();
+            Start("pastthescreens");
+            Assert.StartsWith("GET /pastthescreens ", NextRequest());
+        }
+
+        [Fact]
         public void TheFirstArgumentNamesTheProfile()
         {
             WriteConfig();
@@ -138,6 +153,15 @@ namespace KioskBrowserTests
             WriteConfig();
             Start("unreachable");
             Assert.StartsWith("GET /error ", NextRequest());
+        }
+
+        [Fact]
+        public void AnErrorUrlThatFailsIsNotLoadedAgain()
+        {
+            WriteConfig();
+            Start("brokenerror");
+            Assert.StartsWith("GET /broken ", NextRequest());
+            Assert.Null(NextRequest(3000));
         }
 
         [Fact]

@@ -31,10 +31,9 @@ namespace JalteTor.KioskBrowser
                 // Manual keeps the start-position logic from moving the form off the chosen
                 // screen when it is first shown.
                 StartPosition = FormStartPosition.Manual;
-                // Monitor 0 always means the primary screen. Other values index Screen.AllScreens,
-                // whose order need not put the primary first, and an index past the last screen
-                // throws.
-                if (monitor == 0)
+                // Monitor 0, like a number that names no screen, means the primary screen. Other
+                // values index Screen.AllScreens, whose order need not put the primary first.
+                if (monitor <= 0 || monitor >= Screen.AllScreens.Length)
                 {
                     Bounds = Screen.PrimaryScreen.Bounds;
                 }
@@ -192,8 +191,11 @@ namespace JalteTor.KioskBrowser
 
         void browser_LoadError(object sender, LoadErrorEventArgs e)
         {
-            // Every failed load, whatever its URL, is redirected to the profile's error page.
+            // A failed load of the main frame is redirected to the profile's error page, unless it
+            // was cancelled or was the error page itself.
             String url = getProfileItem("error_url", "about:blank");
+            if (!e.Frame.IsMain || e.ErrorCode == CefErrorCode.Aborted || e.FailedUrl == url)
+                return;
             browser.Load(url);
    
         }

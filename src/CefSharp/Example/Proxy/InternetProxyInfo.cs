@@ -12,6 +12,7 @@ namespace CefSharp.Example.Proxy
     /// I would recommend this way for at latest 4.0 as it seems to be the most "clean" way to do it, plus as you can see from the linked thread,
     /// there IS at least some relevant documentation, and some of them are even semi-official teams or employees.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
     public struct InternetProxyInfo
     {
         /// <summary>
