@@ -68,7 +68,7 @@ namespace KioskBrowserTests
                 Profile("unreachable", "http://127.0.0.1:1/") +
                 Profile("proxied", "http://kiosk.test/page") +
                 Profile("brokenerror", "http://127.0.0.1:1/", Server + "/broken") +
-                Profile("pastthescreens", Server + "/pastthescreens", Server + "/error", 1) +
+                Profile("pastthescreens", Server + "/pastthescreens", monitor: 1) +
                 "</config>");
         }
 
