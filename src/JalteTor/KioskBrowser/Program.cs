@@ -11,8 +11,7 @@ namespace JalteTor.KioskBrowser
         {
             // CEF must be initialised before any ChromiumWebBrowser is created.
             CefExample.Init();
-            var browser = new KioskBrowser();
-            Application.Run(browser);
+            Application.Run(new KioskBrowser());
 
         }
     }
